@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class IphonePurchaseMng : MonoBehaviour {
+
+
+	public IphonePurchaseMng () {
+	}
+}
