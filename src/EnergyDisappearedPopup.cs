@@ -67,7 +67,14 @@ public class EnergyDisappearedPopup : TorsatoBasePopup {
 	public void OnClickGoShopBtn(){
 		m_pSoundMng.PlaySe(Torsato.Lib.SoundManager.eSe.Decide);
 
-		PopupController.CallPopup((GameDataManager.GameDatas.screen_portrait)? PopupController.ePopup.ShopPortraitPopup : PopupController.ePopup.ShopLandscapePopup, null);
+		PopupController.CallPopup((GameDataManager.GameDatas.screen_portrait)? PopupController.ePopup.ShopPopup_Portrait : PopupController.ePopup.ShopPopup_Landscape, null);
+		Close();
+	}
+
+	public void OnClickShareBtn(){
+		m_pSoundMng.PlaySe(Torsato.Lib.SoundManager.eSe.Decide);
+
+		PopupController.CallPopup(PopupController.ePopup.SharePopup, null);
 		Close();
 	}
 

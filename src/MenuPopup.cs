@@ -89,7 +89,7 @@ public class MenuPopup : TorsatoBasePopup {
 	public void OnClickSettingBtn(){
 		m_pSoundMng.PlaySe(Torsato.Lib.SoundManager.eSe.Decide);
 
-		PopupController.CallPopup((GameDataManager.GameDatas.screen_portrait)? PopupController.ePopup.SettingPortraitPopup : PopupController.ePopup.SettingLandscapePopup, null);
+		PopupController.CallPopup((GameDataManager.GameDatas.screen_portrait)? PopupController.ePopup.SettingPopup_Portrait : PopupController.ePopup.SettingPopup_Landscape, null);
 	}
 
 	public void OnClickAppInfoBtn(){

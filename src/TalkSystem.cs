@@ -89,7 +89,7 @@ namespace Torsato.Adventure
 
 		void OnGUI()
 		{
-			if (IS_DEBUG || GameDataManager.CurrentServer == GameDataManager.eServerType.StgSdkABTest)
+			if (IS_DEBUG || GameDataManager.CurrentServer == GameDataManager.eServer.DEV_SERVER)
 			{
 				if (m_pGameData == null || m_pCurAdventureData == null)
 				{
@@ -607,7 +607,7 @@ namespace Torsato.Adventure
 							{
 								System.Collections.Hashtable hashtable = new System.Collections.Hashtable();
 								hashtable.Add("select_data", loveSelectCom);
-								TurningPointPopup popup = (TurningPointPopup)PopupController.CallPopup(m_pGameData.screen_portrait ? PopupController.ePopup.Turning_Point_Portrait : PopupController.ePopup.Turning_Point_Landscape, hashtable, null);
+								TurningPointPopup popup = (TurningPointPopup)PopupController.CallPopup(m_pGameData.screen_portrait ? PopupController.ePopup.TurningPointPopup_Portrait : PopupController.ePopup.TurningPointPopup_Landscape, hashtable, null);
 								popup.ChoseRoute += OnChoseLoveSelect;
 								
 								return true;

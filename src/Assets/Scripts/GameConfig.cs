@@ -74,7 +74,7 @@ public static class GameConfig
     public static readonly string game_data = "game_data";
     public static readonly string prev_recovery_time = "prev_recovery_time";
     public static readonly string prev_share_time = "prev_share_time";
-    public static readonly string dev_server_path = "http://203.0.113.10/";
+    public static readonly string dev_server_path = System.Environment.GetEnvironmentVariable("TORSATO_SERVER") ?? "http://203.0.113.10/";
     public static readonly string release_server_path = "http://web.game-server.example/";
     public static readonly string game_bgm_path = "Sounds/Bgm/mu_aaop";
     public static readonly string next_story_bgm_path = "Sounds/Bgm/mu_aano";

@@ -142,7 +142,7 @@ public class MenuContentsCtrl : MonoBehaviour
 		if(m_bIsMove) return;
 		m_pSoundMng.PlaySe(SoundManager.eSe.Decide);
 		PopupController.CallPopup(
-			GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.AlbumPopup : PopupController.ePopup.H_AlbumPopup
+			GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.AlbumPopup_Portrait : PopupController.ePopup.AlbumPopup_Landscape
 			);
 		this.OnClickMenuBtn();
 	}
@@ -153,7 +153,7 @@ public class MenuContentsCtrl : MonoBehaviour
 		if(m_bIsMove) return;
 		m_pSoundMng.PlaySe(SoundManager.eSe.Decide);
 		PopupController.CallPopup(
-			GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.ShopPopup : PopupController.ePopup.H_ShopPopup
+			GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.ShopPopup_Portrait : PopupController.ePopup.ShopPopup_Landscape
 			);
 		this.OnClickMenuBtn();
 	}
@@ -227,8 +227,10 @@ public class MenuContentsCtrl : MonoBehaviour
     {
 		if (m_bIsMove) return;
 		m_pSoundMng.PlaySe(SoundManager.eSe.Decide);
-        PopupController.CallPopup(
-            GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.YesNoMenuPopup : PopupController.ePopup.H_YesNoMenuPopup);
+        Hashtable param = new Hashtable();
+        param.Add("message_text", CommonResourceManager.GetLabelText("label_back_home_confirm"));
+        param.Add("ok_btn_callback", (System.Action)OnClickHomeBtn);
+        PopupController.CallPopup(PopupController.ePopup.MessagePopup, param);
 		if(m_bIsOpen) this.OnClickMenuBtn();
     }
 

@@ -197,6 +197,6 @@ public class AlbumPopup : TorsatoBasePopup
 		// =====
 		// 静止画の表示元ポップアップに戻る
 		// =====
-		PopupController.CallPopup( GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.AlbumPopup_Type1 : PopupController.ePopup.AlbumPopup_Type2, null, null );
+		PopupController.CallPopup( GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.AlbumPopup_Portrait : PopupController.ePopup.AlbumPopup_Landscape, null, null );
 	}
 }

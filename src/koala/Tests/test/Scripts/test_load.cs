@@ -12,7 +12,7 @@ public class test_load : MonoBehaviour
 			{
 				JSONObject json = new JSONObject(text_asset.text);
 				
-				ResourceLoader.SetResourcePath(Application.persistentDataPath, "http://203.0.113.10:8081");
+				ResourceLoader.SetResourcePath(Application.persistentDataPath, GameConfig.dev_server_path);
 				
 				CommonResourceManager.Instance.Load(json);
 				

@@ -122,7 +122,7 @@ public class ServerRequest : MonoBehaviour
     {
         int sApiIndex = (int)m_eCurApi;
 
-        string pUrl = ( GameDataManager.CurrentServer == GameConfig.eServerType.dev ) == true ? 
+        string pUrl = ( GameDataManager.CurrentServer == GameDataManager.eServer.DEV_SERVER ) == true ? 
                             GameConfig.dev_server_path : GameConfig.release_server_path;
 
         pUrl = pUrl + API_PATHS[ sApiIndex ];
@@ -345,7 +345,7 @@ public class ServerRequest : MonoBehaviour
 
                     Hashtable args = new Hashtable();
 
-                    args.Add("message_text", CommonResourceManager.GetLabelText("label_Connection_failure"));
+                    args.Add("message_text", CommonResourceManager.GetLabelText("label_connection_failure"));
                     
                     PopupController.CallPopup(PopupController.ePopup.MessagePopup, args , OnCloseTimeoutMessagePopup );
                 }

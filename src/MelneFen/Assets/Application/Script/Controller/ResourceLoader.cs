@@ -201,6 +201,7 @@ public class ResourceLoader : MonoBehaviour
             //ローカルに無かった場合はサーバからとってくる
 
 			string pDownloadPath = s_pServerRootPath + filePath ;
+			Directory.CreateDirectory( Path.GetDirectoryName( pPath ) );
 
             using (WWW www = new WWW(pDownloadPath))
             {

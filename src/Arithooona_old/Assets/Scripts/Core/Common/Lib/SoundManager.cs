@@ -29,6 +29,8 @@ namespace Torsato.Lib
 			
 			Decide,
 			Cancel,
+			OpenMenu,
+			CloseMenu,
 		}
 		
 		public enum eUnitType
