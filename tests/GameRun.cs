@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json.Nodes;
 using System.Threading;
 using Xunit;
 
@@ -113,6 +116,48 @@ public sealed class GameRun : IDisposable
 		int start = m_sMark;
 		WaitFor( "top:" );
 		lock( m_pLines ) return string.Join( "\n", m_pLines.GetRange( start, m_sMark - start ) );
+	}
+
+	/// <summary>Prints `screen` until the printout holds the text; returns that printout.</summary>
+	public string ScreenUntil( string text, double seconds = 30 )
+	{
+		DateTime end = DateTime.Now.AddSeconds( seconds );
+		string screen = Screen();
+		while( !screen.Contains( text ) )
+		{
+			if( DateTime.Now > end ) Assert.Fail( "no \"" + text + "\" on the screen:\n" + screen + "\n---- log:\n" + Log );
+			Thread.Sleep( 300 );
+			screen = Screen();
+		}
+		return screen;
+	}
+
+	/// <summary>The saved game (PlayerPrefs `game_data`).</summary>
+	public JsonObject SavedGame
+	{
+		get { return (JsonObject)JsonNode.Parse( (string)Prefs["game_data"] ); }
+		set
+		{
+			JsonObject prefs = Prefs;
+			prefs["game_data"] = value.ToJsonString();
+			File.WriteAllText( Path.Combine( DataPath, "PlayerPrefs.json" ), prefs.ToJsonString() );
+		}
+	}
+
+	public JsonObject Prefs
+	{
+		get { return (JsonObject)JsonNode.Parse( File.ReadAllText( Path.Combine( DataPath, "PlayerPrefs.json" ) ) ); }
+	}
+
+	/// <summary>Asks the server stand-in for this save's user (its uid is the device id of the save folder).</summary>
+	public JsonObject Api( string path )
+	{
+		string uid = Convert.ToHexString( SHA1.HashData( Encoding.UTF8.GetBytes( DataPath ) ) ).ToLowerInvariant();
+		using( HttpClient client = new HttpClient() )
+		{
+			HttpResponseMessage res = client.PostAsync( ServerUrl + path, new FormUrlEncodedContent( new Dictionary<string, string> { { "uid", uid } } ) ).Result;
+			return (JsonObject)JsonNode.Parse( res.Content.ReadAsStringAsync().Result );
+		}
 	}
 
 	/// <summary>Runs `wait SECONDS` and returns once it is done.</summary>

@@ -228,7 +228,7 @@ public class MenuContentsCtrl : MonoBehaviour
 		if (m_bIsMove) return;
 		m_pSoundMng.PlaySe(SoundManager.eSe.Decide);
         Hashtable param = new Hashtable();
-        param.Add("message_text", CommonResourceManager.GetLabelText("label_back_home_confirm"));
+        param.Add("message_text", CommonResourceManager.GetLabelText("label_home_btn"));
         param.Add("ok_btn_callback", (System.Action)OnClickHomeBtn);
         PopupController.CallPopup(PopupController.ePopup.MessagePopup, param);
 		if(m_bIsOpen) this.OnClickMenuBtn();
