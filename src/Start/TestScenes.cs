@@ -16,6 +16,8 @@ public static class TestScenes
 			V.Add<SoundManager>( null, "SoundManager" );
 		} );
 		Engine.RegisterScene( "audio_load", () => {
+			// Home を経ずに開くので、ResourceLoader のパスはここで設定する
+			ResourceLoader.SetResourcePath( Application.persistentDataPath + "/", GameConfig.dev_server_path );
 			audio_load com = V.Add<audio_load>( null, "audio_load" );
 			com.SoundManagerCom = V.Add<SoundManager>( null, "SoundManager" );
 		} );

@@ -12,7 +12,7 @@ public class test_load : MonoBehaviour
 			{
 				JSONObject json = new JSONObject(text_asset.text);
 				
-				ResourceLoader.SetResourcePath(Application.persistentDataPath, GameConfig.dev_server_path);
+				ResourceLoader.SetResourcePath(Application.persistentDataPath + "/", GameConfig.dev_server_path);
 				
 				CommonResourceManager.Instance.Load(json);
 				
