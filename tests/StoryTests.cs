@@ -1,0 +1,127 @@
+using Xunit;
+
+/// <summary>Jobs played in scene Adventure (JOBS.md 5–9).</summary>
+public class StoryTests
+{
+	[Fact]
+	public void StoryPlay_TypesTheTextPlaysTheMediaSpendsEnergyThenGoesToTheNextScenarioAndHome()
+	{
+		using( GameRun game = Story.Route2() )
+		{
+			string screen = game.ScreenUntil( "TextLbl \"くん、おはよう！" );
+			Assert.Contains( "Bg [tex school.png]", screen );
+			Assert.Contains( "[tex ai_normal.png]", screen );
+			Assert.Contains( "NameLbl \"アイ\"", screen );
+			Assert.Contains( "AudioSource.Play daily", game.Log );
+			game.Send( "key Space" );
+			Assert.Contains( "TextLbl \"今日はいい天気だ。", Story.TapUntil( game, "いい天気" ) );
+			Assert.Contains( "StaminaLbl \"ショップ\\n29\"", game.Screen() );
+			Assert.NotEqual( "0", (string)game.Api( "api/route/show" )["route"][1]["line"] );
+			game.Send( "key T" );
+			Story.TapUntil( game, "SelectBtn1" );
+			game.Send( "click SelectBtn1" );
+			Story.TapUntil( game, "top: StillPopup" );
+			game.Send( "click CloseBtn" );
+			Story.TapUntil( game, "来てくれたんだ" );
+			Assert.Contains( "AudioSource.Play bell", game.Log );
+			Assert.Contains( "AudioSource.Play ai_001", game.Log );
+			Assert.Equal( 2, (int)game.SavedGame["scenario_index"] );
+			Story.TapUntil( game, "SelectBtn3" );
+			game.Send( "click SelectBtn3" );
+			Story.TapUntil( game, "TurningPointPopup" );
+			game.Send( "click ToAdvanceBtn" );
+			Story.TapUntil( game, "top: MessagePopup" );
+			game.Send( "click CloseBtn" );
+			game.ScreenUntil( "top: HomePage" );
+		}
+	}
+
+	[Fact]
+	public void Choices_ShowTwoOrThreeButtonsReachTheChosenLabelAndAddItsGoodFeeling()
+	{
+		using( GameRun game = Story.Route2() )
+		{
+			string screen = Story.TapUntil( game, "SelectBtn2" );
+			Assert.DoesNotContain( "SelectBtn3", screen );
+			game.Send( "click SelectBtn2" );
+			Story.TapUntil( game, "また今度ね" );
+			Assert.Equal( 0, (int)game.SavedGame["good_feeling"] );
+			Story.TapUntil( game, "top: StillPopup" );
+			game.Send( "click CloseBtn" );
+			Story.TapUntil( game, "SelectBtn3" );
+			game.Send( "click SelectBtn1" );
+			Story.TapUntil( game, "わあ、きれい" );
+			Assert.Equal( 2, (int)game.SavedGame["good_feeling"] );
+		}
+	}
+
+	[Fact]
+	public void TurningPoint_EnoughGoodFeelingTakesTheSpecialRoute_ElseBillingAnswersUnpaidAndToAdvanceTakesTheNormalOne()
+	{
+		using( GameRun game = Story.Route2() )
+		{
+			Story.TapUntil( game, "SelectBtn1" );
+			game.Send( "click SelectBtn1" );
+			Story.TapUntil( game, "top: StillPopup" );
+			game.Send( "click CloseBtn" );
+			Story.TapUntil( game, "SelectBtn3" );
+			game.Send( "click SelectBtn1" );
+			Story.TapUntil( game, "top: TurningPointPopup" );
+			Assert.Contains( "have enough good feeling = True", game.Log );
+			game.Send( "click SpecialRouteBtn" );
+			Story.TapUntil( game, "ずっと、あなたのことが好きだった" );
+		}
+		using( GameRun game = Story.Route2() )
+		{
+			Story.TapUntil( game, "SelectBtn1" );
+			game.Send( "click SelectBtn2" );
+			Story.TapUntil( game, "top: StillPopup" );
+			game.Send( "click CloseBtn" );
+			Story.TapUntil( game, "SelectBtn3" );
+			game.Send( "click SelectBtn3" );
+			Story.TapUntil( game, "top: TurningPointPopup" );
+			Assert.Contains( "have enough good feeling = False", game.Log );
+			game.Send( "click SpecialRouteBtn" );
+			game.WaitFor( "purchaseProduct good_feeling_potion" );
+			game.Wait( 1 );
+			Assert.Contains( "top: TurningPointPopup", game.Screen() );
+			Assert.Equal( 0, (int)game.SavedGame["good_feeling"] );
+			game.Send( "click ToAdvanceBtn" );
+			Story.TapUntil( game, "今日はありがとう" );
+		}
+	}
+
+	[Fact]
+	public void AlbumRelease_ShowsTheImageAndStoresAndPostsTheAlbum()
+	{
+		using( GameRun game = Story.Route2() )
+		{
+			game.Send( "key T" );
+			Story.TapUntil( game, "SelectBtn1" );
+			game.Send( "click SelectBtn1" );
+			Assert.Contains( "StillImg [tex 1.jpg]", Story.TapUntil( game, "top: StillPopup" ) );
+			game.Send( "click CloseBtn" );
+			Story.TapUntil( game, "来てくれたんだ" );
+			Assert.Equal( "1", (string)game.SavedGame["release_album_list"][0] );
+			Assert.Equal( "1", (string)game.Api( "api/album/show" )["album"][0] );
+		}
+	}
+
+	[Fact]
+	public void NameInput_SavesAndPostsTheNamesWhichTheNextTextUses()
+	{
+		using( GameRun game = new GameRun() )
+		{
+			game.ScreenUntil( "top: HomePage" );
+			game.Send( "click StartBtn" );
+			game.ScreenUntil( "TalkSystem" );
+			Story.TapUntil( game, "top: NameInputPopup" );
+			game.Send( "type LastNameInput 佐藤" );
+			game.Send( "type FirstNameInput 太郎" );
+			game.Send( "click DecideBtn" );
+			Story.TapUntil( game, "太郎っていうんだ" );
+			Assert.Equal( "太郎", (string)game.SavedGame["user_first_name"] );
+			Assert.Equal( "佐藤", (string)game.Api( "api/user/show" )["user"]["last_name"] );
+		}
+	}
+}
