@@ -1,0 +1,75 @@
+using Xunit;
+
+/// <summary>The in-story menu, the album and the debug menu (JOBS.md 12, 16, 18).</summary>
+public class AdventureMenuTests
+{
+	[Fact]
+	public void InStoryMenu_OpensAndClosesItselfAndReachesItsPages()
+	{
+		using( GameRun game = Story.Route2() )
+		{
+			game.Send( "click MenuBtn" );
+			game.WaitFor( "clip OpenMenu" );
+			game.WaitFor( "clip CloseMenu", 10 );
+			game.Send( "click MenuBtn" );
+			game.Wait( 0.5 );
+			game.Send( "click ContactBtn" );
+			game.WaitFor( "OpenURL: mailto:" );
+			game.Wait( 0.5 );
+			game.Send( "click MuteBtn" );
+			Assert.Contains( "MuteBtn [tex mute_icon_btn_on.png]", game.ScreenUntil( "mute_icon_btn_on" ) );
+			Assert.Equal( true, (bool)game.SavedGame["sound_mute"] );
+			game.Send( "click MenuBtn" );
+			game.Wait( 0.5 );
+			game.Send( "click InviteBtn" );
+			game.WaitFor( "WebView: http" );
+			game.Send( "click CloseBtn" );
+			game.Send( "click HomeMenuBtn" );
+			game.ScreenUntil( "top: MessagePopup" );
+			game.Send( "click OKBtn" );
+			game.ScreenUntil( "top: HomePage" );
+		}
+	}
+
+	[Fact]
+	public void Album_ShowsReleasedImagesAndMosaicsTheOthers_AndScalesUpToTheStillAndBack()
+	{
+		using( GameRun game = Story.Route2() )
+		{
+			game.Send( "key T" );
+			Story.TapUntil( game, "SelectBtn1" );
+			game.Send( "click SelectBtn1" );
+			Story.TapUntil( game, "top: StillPopup" );
+			game.Send( "click CloseBtn" );
+			game.Send( "click MenuBtn" );
+			game.Wait( 0.5 );
+			game.Send( "click AlbumBtn" );
+			string screen = game.ScreenUntil( "AlbumContents2" );
+			Assert.Matches( "AlbumContents0\\s+ScaleUpBtn\\s+Img \\[tex 1.jpg\\]\\n", screen );
+			Assert.Matches( "AlbumContents1\\s+ScaleUpBtn\\s+Img[^\\n]*\\n\\s+Mosaic", screen );
+			game.Send( "click AlbumContents0" );
+			game.ScreenUntil( "top: StillPopup" );
+			game.Send( "click CloseBtn" );
+			game.ScreenUntil( "top: AlbumPopup_Landscape" );
+		}
+	}
+
+	[Fact]
+	public void DebugMenu_ChangesEnergyAndGoodFeelingJumpsAndSkips()
+	{
+		using( GameRun game = Story.Route2() )
+		{
+			game.Send( "gui debug popup" );
+			game.ScreenUntil( "top: DebugPopup" );
+			game.Send( "click AddEnergyBtn" );
+			game.Send( "click ZeroGoodFeelingBtn" );
+			game.Send( "type ScenarioInput 2" );
+			game.Send( "type LineInput 0" );
+			game.Send( "click UpdateBtn" );
+			Story.TapUntil( game, "来てくれたんだ" );
+			Assert.True( (int)game.SavedGame["tap_stamina"] > 30 );
+			game.Send( "gui skip on" );
+			game.ScreenUntil( "SelectBtn3" );
+		}
+	}
+}
