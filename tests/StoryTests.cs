@@ -14,7 +14,7 @@ public class StoryTests
 			Assert.Contains( "NameLbl \"アイ\"", screen );
 			Assert.Contains( "AudioSource.Play daily", game.Log );
 			game.Send( "key Space" );
-			Assert.Contains( "TextLbl \"今日はいい天気だ。", Story.TapUntil( game, "いい天気" ) );
+			Story.TapUntil( game, "TextLbl \"今日はいい天気だ。" );
 			Assert.Contains( "StaminaLbl \"ショップ\\n29\"", game.Screen() );
 			Assert.NotEqual( "0", (string)game.Api( "api/route/show" )["route"][1]["line"] );
 			game.Send( "key T" );
@@ -99,7 +99,8 @@ public class StoryTests
 			game.Send( "key T" );
 			Story.TapUntil( game, "SelectBtn1" );
 			game.Send( "click SelectBtn1" );
-			Assert.Contains( "StillImg [tex 1.jpg]", Story.TapUntil( game, "top: StillPopup" ) );
+			Story.TapUntil( game, "top: StillPopup" );
+			game.ScreenUntil( "StillImg [tex 1.jpg]" );
 			game.Send( "click CloseBtn" );
 			Story.TapUntil( game, "来てくれたんだ" );
 			Assert.Equal( "1", (string)game.SavedGame["release_album_list"][0] );
