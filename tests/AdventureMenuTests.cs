@@ -18,7 +18,7 @@ public class AdventureMenuTests
 			game.Wait( 0.5 );
 			game.Send( "click MuteBtn" );
 			Assert.Contains( "MuteBtn [tex mute_icon_btn_on.png]", game.ScreenUntil( "mute_icon_btn_on" ) );
-			Assert.Equal( true, (bool)game.SavedGame["sound_mute"] );
+			Assert.True( (bool)game.SavedGame["sound_mute"] );
 			game.Send( "click MenuBtn" );
 			game.Wait( 0.5 );
 			game.Send( "click InviteBtn" );
@@ -36,11 +36,7 @@ public class AdventureMenuTests
 	{
 		using( GameRun game = Story.Route2() )
 		{
-			game.Send( "key T" );
-			Story.TapUntil( game, "SelectBtn1" );
-			game.Send( "click SelectBtn1" );
-			Story.TapUntil( game, "top: StillPopup" );
-			game.Send( "click CloseBtn" );
+			Story.FirstScenario( game, "SelectBtn1" );
 			game.Send( "click MenuBtn" );
 			game.Wait( 0.5 );
 			game.Send( "click AlbumBtn" );

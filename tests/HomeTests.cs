@@ -94,7 +94,7 @@ public class HomeTests
 			game.ScreenUntil( "top: MenuPopup_Landscape" );
 			game.Send( "click PortraitBtn" );
 			game.ScreenUntil( "top: HomePage" );
-			Assert.Equal( true, (bool)game.SavedGame["screen_portrait"] );
+			Assert.True( (bool)game.SavedGame["screen_portrait"] );
 			game.Send( "click MenuBtn" );
 			game.ScreenUntil( "top: MenuPopup_Portrait" );
 			game.Send( "click NewsBtn" );
@@ -139,6 +139,8 @@ public class HomeTests
 			game.Send( "click LangBtn1" );
 			game.Send( "click CharaSelectBtn" );
 			game.ScreenUntil( "Name \"Prologue\"" );
+			game.Send( "click StartBtn" );
+			game.ScreenUntil( "TextLbl \"The morning light" );
 			game.Dispose();
 			JsonObject saved = game.SavedGame;
 			saved["select_lang"] = "fr";

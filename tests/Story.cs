@@ -16,6 +16,16 @@ public static class Story
 		return game;
 	}
 
+	/// <summary>Plays the first scenario of route "2": its choice, then its album image closed.</summary>
+	public static void FirstScenario( GameRun game, string choice )
+	{
+		TapUntil( game, "SelectBtn1" );
+		game.Send( "click " + choice );
+		TapUntil( game, "top: StillPopup" );
+		game.ScreenUntil( "StillImg [tex 1.jpg]" );
+		game.Send( "click CloseBtn" );
+	}
+
 	/// <summary>Taps (Space) until the screen shows the text; returns that screen.</summary>
 	public static string TapUntil( GameRun game, string text, int taps = 60 )
 	{

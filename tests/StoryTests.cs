@@ -18,10 +18,7 @@ public class StoryTests
 			Assert.Contains( "StaminaLbl \"ショップ\\n29\"", game.Screen() );
 			Assert.NotEqual( "0", (string)game.Api( "api/route/show" )["route"][1]["line"] );
 			game.Send( "key T" );
-			Story.TapUntil( game, "SelectBtn1" );
-			game.Send( "click SelectBtn1" );
-			Story.TapUntil( game, "top: StillPopup" );
-			game.Send( "click CloseBtn" );
+			Story.FirstScenario( game, "SelectBtn1" );
 			Story.TapUntil( game, "来てくれたんだ" );
 			Assert.Contains( "AudioSource.Play bell", game.Log );
 			Assert.Contains( "AudioSource.Play ai_001", game.Log );
@@ -43,14 +40,16 @@ public class StoryTests
 		{
 			string screen = Story.TapUntil( game, "SelectBtn2" );
 			Assert.DoesNotContain( "SelectBtn3", screen );
-			game.Send( "click SelectBtn2" );
-			Story.TapUntil( game, "また今度ね" );
-			Assert.Equal( 0, (int)game.SavedGame["good_feeling"] );
+			game.Send( "click SelectBtn1" );
+			Story.TapUntil( game, "やった！" );
+			Story.TapUntil( game, "急に雨が降り出した" );
+			Assert.Equal( 1, (int)game.SavedGame["good_feeling"] );
 			Story.TapUntil( game, "top: StillPopup" );
 			game.Send( "click CloseBtn" );
 			Story.TapUntil( game, "SelectBtn3" );
-			game.Send( "click SelectBtn1" );
-			Story.TapUntil( game, "わあ、きれい" );
+			game.Send( "click SelectBtn2" );
+			Story.TapUntil( game, "のんびりするのもいいね" );
+			Story.TapUntil( game, "……ねえ" );
 			Assert.Equal( 2, (int)game.SavedGame["good_feeling"] );
 		}
 	}
@@ -60,10 +59,7 @@ public class StoryTests
 	{
 		using( GameRun game = Story.Route2() )
 		{
-			Story.TapUntil( game, "SelectBtn1" );
-			game.Send( "click SelectBtn1" );
-			Story.TapUntil( game, "top: StillPopup" );
-			game.Send( "click CloseBtn" );
+			Story.FirstScenario( game, "SelectBtn1" );
 			Story.TapUntil( game, "SelectBtn3" );
 			game.Send( "click SelectBtn1" );
 			Story.TapUntil( game, "top: TurningPointPopup" );
@@ -73,10 +69,7 @@ public class StoryTests
 		}
 		using( GameRun game = Story.Route2() )
 		{
-			Story.TapUntil( game, "SelectBtn1" );
-			game.Send( "click SelectBtn2" );
-			Story.TapUntil( game, "top: StillPopup" );
-			game.Send( "click CloseBtn" );
+			Story.FirstScenario( game, "SelectBtn2" );
 			Story.TapUntil( game, "SelectBtn3" );
 			game.Send( "click SelectBtn3" );
 			Story.TapUntil( game, "top: TurningPointPopup" );
@@ -96,12 +89,7 @@ public class StoryTests
 	{
 		using( GameRun game = Story.Route2() )
 		{
-			game.Send( "key T" );
-			Story.TapUntil( game, "SelectBtn1" );
-			game.Send( "click SelectBtn1" );
-			Story.TapUntil( game, "top: StillPopup" );
-			game.ScreenUntil( "StillImg [tex 1.jpg]" );
-			game.Send( "click CloseBtn" );
+			Story.FirstScenario( game, "SelectBtn1" );
 			Story.TapUntil( game, "来てくれたんだ" );
 			Assert.Equal( "1", (string)game.SavedGame["release_album_list"][0] );
 			Assert.Equal( "1", (string)game.Api( "api/album/show" )["album"][0] );

@@ -180,21 +180,14 @@ public static class AdventureScene
 		popup.LineIdLbl = V.Label( root, "LineIdLbl" );
 		popup.EnergyLbl = V.Label( root, "EnergyLbl" );
 		popup.GoodFeelingLbl = V.Label( root, "GoodFeelingLbl" );
-		popup.InputScenarioIdLbl = InputLabel( root, "ScenarioInput" );
-		popup.InputLineIdLbl = InputLabel( root, "LineInput" );
+		popup.InputScenarioIdLbl = V.Input( root, "ScenarioInput" );
+		popup.InputLineIdLbl = V.Input( root, "LineInput" );
 		V.Button( root, "ZeroEnergyBtn", popup, "OnClickZeroEnergyBtn" );
 		V.Button( root, "AddEnergyBtn", popup, "OnClickAddEnergyBtn" );
 		V.Button( root, "ZeroGoodFeelingBtn", popup, "OnClickZeroGoodFeelingBtn" );
 		V.Button( root, "UpdateBtn", popup, "OnClickUpdateBtn" );
 		V.Button( root, "DeleteUserDataBtn", popup, "OnClickDeleteUserData" );
 		return root;
-	}
-
-	static UILabel InputLabel( GameObject parent, string name )
-	{
-		UIInput input = V.Add<UIInput>( parent, name );
-		input.label = V.Label( input.gameObject, "Label" );
-		return input.label;
 	}
 
 	static GameObject SharePopupView()

@@ -136,17 +136,10 @@ public static class HomeScene
 	static GameObject NameInputPopupView()
 	{
 		NameInputPopup popup = V.Root<NameInputPopup>( "NameInputPopup" );
-		popup.LastNameLbl = NameInput( popup.gameObject, "LastNameInput" );
-		popup.FirstNameLbl = NameInput( popup.gameObject, "FirstNameInput" );
+		popup.LastNameLbl = V.Input( popup.gameObject, "LastNameInput" );
+		popup.FirstNameLbl = V.Input( popup.gameObject, "FirstNameInput" );
 		V.Button( popup.gameObject, "DecideBtn", popup, "OnClickDecideBtn" );
 		return popup.gameObject;
-	}
-
-	static UILabel NameInput( GameObject parent, string name )
-	{
-		UIInput input = V.Add<UIInput>( parent, name );
-		input.label = V.Label( input.gameObject, "Label" );
-		return input.label;
 	}
 
 	static GameObject WebViewPopupView()

@@ -52,6 +52,14 @@ public static class ViewBuilder
 		msg.functionName = method;
 	}
 
+	/// <summary>文字入力（NGUI UIInput）。入力先のラベルを返す</summary>
+	public static UILabel Input( GameObject parent, string name )
+	{
+		UIInput input = Add<UIInput>( parent, name );
+		input.label = Label( input.gameObject, "Label" );
+		return input.label;
+	}
+
 	/// <summary>値の変更を receiver のメソッドへ知らせるスライダー</summary>
 	public static UISlider Slider( GameObject parent, string name, Component receiver, string method )
 	{
