@@ -23,7 +23,7 @@ public class EnergyTests
 		game.Send( "click StartBtn" );
 		game.ScreenUntil( "TalkSystem" );
 		Story.TapUntil( game, "top: ReviewPopup" );
-		Assert.Contains( "AudioSource.Play mu_aano", game.Log );
+		game.Printed( "AudioSource.Play mu_aano" );
 		return game;
 	}
 

@@ -101,6 +101,17 @@ public sealed class GameRun : IDisposable
 		}
 	}
 
+	/// <summary>Waits until any printed line, earlier ones too, holds the text.</summary>
+	public void Printed( string text, double seconds = 30 )
+	{
+		DateTime end = DateTime.Now.AddSeconds( seconds );
+		while( !Log.Contains( text ) )
+		{
+			if( DateTime.Now > end ) Assert.Fail( "never printed \"" + text + "\":\n" + Log );
+			Thread.Sleep( 50 );
+		}
+	}
+
 	bool Pending( string text )
 	{
 		Thread.Sleep( 200 );

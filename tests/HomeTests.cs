@@ -40,6 +40,8 @@ public class HomeTests
 		{
 			game.ScreenUntil( "top: HomePage" );
 			game.Send( "click CharaSelectBtn" );
+			game.ScreenUntil( "Img [tex thumb_1.png]" );
+			game.ScreenUntil( "Img [tex thumb_2.png]" );
 			string screen = game.ScreenUntil( "Img [tex thumb_3.png]" );
 			Assert.Matches( "RouteThumb1\\s+Bg\\s+Img \\[tex thumb_1.png\\]\\s+Frame\\s+Name \"プロローグ\"\\s+NowPlaying \"", screen );
 			Assert.Matches( "RouteThumb2\\s+Bg\\s+Img \\[tex thumb_2.png\\]\\s+Frame\\s+Name \"アイ\"\\s+NowPlaying\\n", screen );
@@ -206,6 +208,7 @@ public class HomeTests
 				byte[] before = File.ReadAllBytes( local );
 				game.ScreenUntil( "top: HomePage" );
 				game.Send( "click CharaSelectBtn" );
+				game.ScreenUntil( "Img [tex thumb_1.png]" );
 				string screen = game.ScreenUntil( "Img [tex thumb_2.png]" );
 				Assert.Matches( "RouteThumb3\\s+Bg\\s+Img\\n", screen );
 				Assert.Equal( before, File.ReadAllBytes( local ) );

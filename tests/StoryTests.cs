@@ -12,7 +12,7 @@ public class StoryTests
 			Assert.Contains( "Bg [tex school.png]", screen );
 			Assert.Contains( "[tex ai_normal.png]", screen );
 			Assert.Contains( "NameLbl \"アイ\"", screen );
-			Assert.Contains( "AudioSource.Play daily", game.Log );
+			game.Printed( "AudioSource.Play daily" );
 			game.Send( "key Space" );
 			Story.TapUntil( game, "TextLbl \"今日はいい天気だ。" );
 			Assert.Contains( "StaminaLbl \"ショップ\\n29\"", game.Screen() );
@@ -20,8 +20,8 @@ public class StoryTests
 			game.Send( "key T" );
 			Story.FirstScenario( game, "SelectBtn1" );
 			Story.TapUntil( game, "来てくれたんだ" );
-			Assert.Contains( "AudioSource.Play bell", game.Log );
-			Assert.Contains( "AudioSource.Play ai_001", game.Log );
+			game.Printed( "AudioSource.Play bell" );
+			game.Printed( "AudioSource.Play ai_001" );
 			Assert.Equal( 2, (int)game.SavedGame["scenario_index"] );
 			Story.TapUntil( game, "SelectBtn3" );
 			game.Send( "click SelectBtn3" );
@@ -63,7 +63,7 @@ public class StoryTests
 			Story.TapUntil( game, "SelectBtn3" );
 			game.Send( "click SelectBtn1" );
 			Story.TapUntil( game, "top: TurningPointPopup" );
-			Assert.Contains( "have enough good feeling = True", game.Log );
+			game.Printed( "have enough good feeling = True" );
 			game.Send( "click SpecialRouteBtn" );
 			Story.TapUntil( game, "ずっと、あなたのことが好きだった" );
 		}
@@ -73,7 +73,7 @@ public class StoryTests
 			Story.TapUntil( game, "SelectBtn3" );
 			game.Send( "click SelectBtn3" );
 			Story.TapUntil( game, "top: TurningPointPopup" );
-			Assert.Contains( "have enough good feeling = False", game.Log );
+			game.Printed( "have enough good feeling = False" );
 			game.Send( "click SpecialRouteBtn" );
 			game.WaitFor( "purchaseProduct good_feeling_potion" );
 			game.Wait( 1 );
