@@ -35,7 +35,7 @@ public static class GoogleIAB
 		{
 			int yen;
 			if (!s_pPrices.TryGetValue(sku, out yen)) yen = 120;
-			infos.Add(new GoogleSkuInfo { productId = sku, title = sku, price = "¥" + yen, priceAmountMicros = yen * 1000000L, priceCurrencyCode = "JPY" });
+			infos.Add(new GoogleSkuInfo { productId = sku, price = "¥" + yen, priceAmountMicros = yen * 1000000L, priceCurrencyCode = "JPY" });
 		}
 		GoogleIABManager.Later(() => GoogleIABManager.queryInventorySucceededEvent?.Invoke(new List<GooglePurchase>(), infos));
 	}
@@ -139,7 +139,6 @@ public class GooglePurchase
 public class GoogleSkuInfo
 {
 	public string productId;
-	public string title;
 	public string price;
 	public long priceAmountMicros;
 	public string priceCurrencyCode;

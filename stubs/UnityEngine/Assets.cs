@@ -60,7 +60,7 @@ namespace UnityEngine
 		}
 
 		// reads the size from a PNG IHDR or a JPEG SOF header
-		public bool LoadImage(byte[] b)
+		internal bool LoadImage(byte[] b)
 		{
 			if (b == null) return false;
 			if (b.Length >= 24 && b[0] == 0x89 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G')
@@ -96,6 +96,5 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		internal AudioClip(string name) { this.name = name; }
-		public float length { get { return 0f; } }
 	}
 }

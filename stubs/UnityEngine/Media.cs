@@ -42,19 +42,14 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 
-		public float speed = 1f;
-
 		public void SetBool(string name, bool value) { m_values[name] = value; }
 		public void SetInteger(string name, int value) { m_values[name] = value; }
 		public void SetFloat(string name, float value) { m_values[name] = value; }
-		public bool GetBool(string name) { object v; return m_values.TryGetValue(name, out v) && (bool)v; }
-		public int GetInteger(string name) { object v; return m_values.TryGetValue(name, out v) ? (int)v : 0; }
 		public float GetFloat(string name) { object v; return m_values.TryGetValue(name, out v) ? (float)v : 0f; }
 	}
 
 	public struct AnimatorStateInfo
 	{
-		public float normalizedTime;
 	}
 
 	public class Animation : Behaviour

@@ -27,7 +27,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Engine.DestroyLater(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Engine.DestroyLater(obj, t); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object obj)
 		{
@@ -65,7 +64,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_transform; } }
-		public bool activeSelf { get { return m_active; } }
 		public bool activeInHierarchy
 		{
 			get { return m_active && (m_transform.m_parent == null || m_transform.m_parent.gameObject.activeInHierarchy); }
@@ -116,21 +114,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			List<T> list = new List<T>();
-			List<GameObject> tree = new List<GameObject>();
-			Engine.Collect(this, tree);
-			foreach (GameObject g in tree)
-				if (includeInactive || g.activeInHierarchy) list.AddRange(g.GetComponents<T>());
-			return list.ToArray();
-		}
-
-		public T GetComponentInChildren<T>()
-		{
-			T[] all = GetComponentsInChildren<T>();
-			return all.Length > 0 ? all[0] : default(T);
-		}
 	}
 
 	public class Component : Object
@@ -145,8 +128,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 	}
 
 	public class Behaviour : Component
@@ -165,7 +146,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform m_parent;
 		internal readonly List<Transform> m_children = new List<Transform>();
@@ -199,8 +180,6 @@ namespace UnityEngine
 
 		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 
-		public int childCount { get { return m_children.Count; } }
-		public Transform GetChild(int index) { return m_children[index]; }
 
 		public Transform Find(string path)
 		{
@@ -217,7 +196,5 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild(string path) { return Find(path); }
-
-		public IEnumerator GetEnumerator() { return new List<Transform>(m_children).GetEnumerator(); }
 	}
 }

@@ -41,7 +41,7 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static void Save()
+		static void Save()
 		{
 			string json = JsonSerializer.Serialize(Values);
 			File.WriteAllText(s_file, json);
