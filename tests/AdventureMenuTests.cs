@@ -24,6 +24,7 @@ public class AdventureMenuTests
 			game.Send( "click InviteBtn" );
 			game.WaitFor( "WebView: http" );
 			game.Send( "click CloseBtn" );
+			game.Wait( 0.5 );
 			game.Send( "click HomeMenuBtn" );
 			game.ScreenUntil( "top: MessagePopup" );
 			game.Send( "click OKBtn" );
