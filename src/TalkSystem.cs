@@ -637,6 +637,7 @@ namespace Torsato.Adventure
 											if (goCom != null)
 											{
 												go_label(goCom.label_name);
+												m_sCurAction--;
 											}
 											else
 											{

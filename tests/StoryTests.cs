@@ -22,6 +22,7 @@ public class StoryTests
 			Story.TapUntil( game, "来てくれたんだ" );
 			game.Printed( "AudioSource.Play bell" );
 			game.Printed( "AudioSource.Play ai_001" );
+			game.Printed( "AudioSource.Play rain" );
 			Assert.Equal( 2, (int)game.SavedGame["scenario_index"] );
 			Story.TapUntil( game, "SelectBtn3" );
 			game.Send( "click SelectBtn3" );

@@ -76,6 +76,7 @@ public class UISlider : MonoBehaviour
 		get { return m_fValue; }
 		set
 		{
+			value = Mathf.Clamp01(value);
 			if (m_fValue == value) return;
 			m_fValue = value;
 			if (eventReceiver != null && !string.IsNullOrEmpty(functionName)) Engine.Send(eventReceiver, functionName, value);
