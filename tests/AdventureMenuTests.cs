@@ -14,7 +14,7 @@ public class AdventureMenuTests
 			game.Send( "click MenuBtn" );
 			game.Wait( 0.5 );
 			game.Send( "click ContactBtn" );
-			game.WaitFor( "OpenURL: mailto:" );
+			Assert.Contains( "&body=%0A%0A%0A%0A-----%0Aid%20%3A%20", game.WaitFor( "OpenURL: mailto:" ) );
 			game.Wait( 0.5 );
 			game.Send( "click MuteBtn" );
 			Assert.Contains( "MuteBtn [tex mute_icon_btn_on.png]", game.ScreenUntil( "mute_icon_btn_on" ) );

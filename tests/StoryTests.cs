@@ -23,6 +23,10 @@ public class StoryTests
 			game.Printed( "AudioSource.Play bell" );
 			game.Printed( "AudioSource.Play ai_001" );
 			game.Printed( "AudioSource.Play rain" );
+			game.Wait( 1 );
+			string[] bgmPlays = System.Array.FindAll( game.Log.Split( '\n' ), line => line.StartsWith( "AudioSource.Play daily" ) );
+			Assert.Equal( 2, bgmPlays.Length );
+			Assert.Equal( bgmPlays[0], bgmPlays[1] );
 			Assert.Equal( 2, (int)game.SavedGame["scenario_index"] );
 			Story.TapUntil( game, "SelectBtn3" );
 			game.Send( "click SelectBtn3" );

@@ -1,7 +1,8 @@
 // Stand-in for Unity 4's UnityEngine audio, animation and rendering components: AudioSource, Animator, Animation,
-// AnimatorStateInfo, Shader, Material, ParticleSystem, Camera. Plain holders of the values set on them; AudioSource prints what it plays.
+// AnimatorStateInfo, Shader, Material, ParticleSystem, Camera. Plain holders of the values set on them; AudioSource prints what it plays, at what volume.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -35,7 +36,7 @@ namespace UnityEngine
 			m_playing = false;
 		}
 
-		void Print(string what) { Console.WriteLine("AudioSource." + what + " " + (clip == null ? "(none)" : clip.name)); }
+		void Print(string what) { Console.WriteLine("AudioSource." + what + " " + (clip == null ? "(none)" : clip.name) + " volume " + volume.ToString("0.00", CultureInfo.InvariantCulture)); }
 	}
 
 	public class Animator : Behaviour

@@ -246,6 +246,7 @@ public class GameDataManager
             // 保持してるルートIDに合致したらルートに設定
             if (route_id == pGameData.route_id)
             {
+                s_pSelectRouteData = route_json;
                 GameDataManager.ChangeRoute(route_id);
             }
         }

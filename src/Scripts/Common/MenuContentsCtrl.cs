@@ -189,7 +189,7 @@ public class MenuContentsCtrl : MonoBehaviour
 		m_pSoundMng.PlaySe(SoundManager.eSe.Decide);
 		string mailAddress = System.Uri.EscapeDataString(ContactMailAddress);
 		string subject = System.Uri.EscapeDataString(ContactSubject);
-		string body = string.Format(this.ContactBodyFormat, SystemInfo.deviceUniqueIdentifier, "package_name", "version", SystemInfo.operatingSystem, SystemInfo.deviceName, "lang");
+		string body = System.Uri.EscapeDataString(string.Format(this.ContactBodyFormat, SystemInfo.deviceUniqueIdentifier, "package_name", "version", SystemInfo.operatingSystem, SystemInfo.deviceName, "lang"));
 		Application.OpenURL("mailto:" + mailAddress + "?subject=" + subject + "&body=" + body);
 		this.OnClickMenuBtn();
 	}

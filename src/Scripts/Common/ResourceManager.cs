@@ -6,11 +6,11 @@ public class ResourceManager
 {
 	private static ResourceManager s_pInstance = new ResourceManager();
 	private const int CHARA_IMAGE_KEEP_NUM = 5;			//キャラクターイメージリソースの保持数
-	private Dictionary<int, AnimationImgResource> m_pAnimationResource;
+	private OrderedDictionary<int, AnimationImgResource> m_pAnimationResource;
 
 	private ResourceManager()
 	{
-		m_pAnimationResource = new Dictionary<int, AnimationImgResource>();
+		m_pAnimationResource = new OrderedDictionary<int, AnimationImgResource>();
 	}
 
 	public static bool IsAnimationImage(int resourceId)

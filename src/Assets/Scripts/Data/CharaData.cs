@@ -79,7 +79,7 @@ namespace Torsato.Adventure
 			this.m_pCharaAnimator = animator;
 			if (anim_name != string.Empty)
 			{
-				string[] fileStrArr = null;
+				string[] fileStrArr = new string[0];
 
 				//キャラアニメ名を変換
 				this.anim_name = this.anim_name.Replace("/chara/", "/animation/");

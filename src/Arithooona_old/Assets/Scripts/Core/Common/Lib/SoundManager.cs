@@ -205,6 +205,7 @@ namespace Torsato.Lib
 					m_bBgmFadeout = false;
 					m_pCurBgm.Stop();
 					m_pCurBgm.clip = null;
+					m_pCurBgm.volume = m_fCurBgmVolume;
 				}
 			}
 
@@ -316,6 +317,7 @@ namespace Torsato.Lib
 		{
 			if(m_pCurBgm != null)
 			{
+				m_fCurBgmVolume = m_pCurBgm.volume;
 				m_bBgmFadeout = true;
 			}
 		}
