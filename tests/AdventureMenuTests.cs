@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>The in-story menu, the album and the debug menu (JOBS.md 12, 16, 18).</summary>
+/// <summary>The in-story menu, the album and the debug menu.</summary>
 public class AdventureMenuTests
 {
 	[Fact]

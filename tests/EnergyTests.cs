@@ -3,7 +3,7 @@ using System.IO;
 using System.Text.Json.Nodes;
 using Xunit;
 
-/// <summary>Energy, its shop and the review popup (JOBS.md 10, 11, 17).</summary>
+/// <summary>Energy, its shop and the review popup.</summary>
 public class EnergyTests
 {
 	/// <summary>Route "2" entered again with one energy left: the next taps spend it, then the next-story effect.</summary>

@@ -2,7 +2,7 @@ using System.IO;
 using System.Text.Json.Nodes;
 using Xunit;
 
-/// <summary>Jobs reached from scene Home (JOBS.md 1–4, 13–15, 19, 20).</summary>
+/// <summary>What is reached from scene Home: boot, routes, start, menu, settings, language, server errors, resources.</summary>
 public class HomeTests
 {
 	[Fact]

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Jobs played in scene Adventure (JOBS.md 5–9).</summary>
+/// <summary>What is played in scene Adventure: story, choices, turning point, album release, name input.</summary>
 public class StoryTests
 {
 	[Fact]

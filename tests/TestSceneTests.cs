@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Job 21: the test scenes of koala/Tests, started by name, driven by their GUI buttons.</summary>
+/// <summary>The test scenes of koala/Tests, started by name, driven by their GUI buttons.</summary>
 public class TestSceneTests
 {
 	[Fact]

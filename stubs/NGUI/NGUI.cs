@@ -1,5 +1,5 @@
 // Stand-in for NGUI (Tasharen Entertainment): the widgets, scroll views, button message, slider and input that
-// the game's scripts and the console player (DESIGN.md §3) use. They hold their values; nothing is drawn.
+// the game's scripts and the console player use. They hold their values; nothing is drawn.
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the Unity player: the console player of DESIGN.md §3. It runs Engine.Frame() about 30 times a second
+// Stand-in for the Unity player: the console player of README.md. It runs Engine.Frame() about 30 times a second
 // in real time and, between frames, one command a frame read from the input (click, press, tap, key, type, slide,
 // gui, wait, screen, quit).
 using System;
