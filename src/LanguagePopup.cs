@@ -12,7 +12,7 @@ public class LanguagePopup : TorsatoBasePopup {
 		base.Start();
 
 		BtnContents contentsCom = null;
-		string label = string.Empty;
+		string indexStr = string.Empty;
 		JSONObject list = GameDataManager.start_up_json["app"]["lang"];
 		for(int i = 0; i < list.list.Count; i++){
 			// ボタンテンプレートオブジェクトを生成
@@ -22,8 +22,8 @@ public class LanguagePopup : TorsatoBasePopup {
 			}
 
 			// ボタンオブジェクト名を記録
-			label = i.ToString();
-			btnObj.name = "LangBtn"+ label;
+			indexStr = i.ToString();
+			btnObj.name = "LangBtn"+ indexStr;
 			btnObj.transform.parent = ScrollViewCom.transform;
 			btnObj.transform.localScale = Vector2.one;
 			btnObj.transform.localPosition = new Vector2(0.0f, 150.0f - (i * 150.0f));

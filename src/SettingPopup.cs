@@ -19,19 +19,19 @@ public class SettingPopup : TorsatoBasePopup {
 	}
 
 	public void OnChangeBgmValue(float val){
-		double result = System.Math.Round((double)val, 2, System.MidpointRounding.AwayFromZero);
+		double result = System.Math.Round(val, 2, System.MidpointRounding.AwayFromZero);
 		m_pGameData.bgm_volume = result;
 		m_pSoundMng.SetBgmVolume(val);
 	}
 
 	public void OnChangeSeValue(float val){
-		double result = System.Math.Round((double)val, 2, System.MidpointRounding.AwayFromZero);
+		double result = System.Math.Round(val, 2, System.MidpointRounding.AwayFromZero);
 		m_pGameData.se_volume = result;
 		m_pSoundMng.SetSeVolume(val);
 	}
 
 	public void OnChangeVoiceValue(float val){
-		double result = System.Math.Round((double)val, 2, System.MidpointRounding.AwayFromZero);
+		double result = System.Math.Round(val, 2, System.MidpointRounding.AwayFromZero);
 		m_pGameData.voice_volume = result;
 		m_pSoundMng.SetVoiceVolume(val);
 	}

@@ -935,7 +935,7 @@ namespace Torsato.Adventure
 		
 		float m_fPlayVoiceTimer = 0;
 		float m_fAutoModeNextTimer = 0;
-		AnimatorStateInfo m_fCurAnim;
+		AnimatorStateInfo m_pCurAnim;
 		
 		bool m_bIsSelectWindow;
 

@@ -120,14 +120,14 @@ public class GameDataManager
                 // リソースバージョンチェック
                 // スチルリソース
                 s_sVersionCheckNum = 4;
-                GameObject album = new GameObject("VersionCheck_album");
-                MonoBehaviour pAlbumMono = album.AddComponent<MonoBehaviour>();
+                GameObject albumGo = new GameObject("VersionCheck_album");
+                MonoBehaviour pAlbumMono = albumGo.AddComponent<MonoBehaviour>();
                 pAlbumMono.StartCoroutine(
                     resource_version_check_and_delete_file(
                         GameDataManager.start_up_json["app"]["album"],
                         json["app"]["album"],
                         "resource",
-                        album
+                        albumGo
                     )
                 );
                 // ルートのアイテムリソース
@@ -470,8 +470,7 @@ public class GameDataManager
         }
 
         // 選択ルートのデータ
-        JSONObject pSelectRoute = GameDataManager.s_pRouteList[route_id];
-        s_pSelectRouteData = pSelectRoute;
+        s_pSelectRouteData = GameDataManager.s_pRouteList[route_id];
 
         //　次のルートのデータを設定
         string pValue = string.Empty;

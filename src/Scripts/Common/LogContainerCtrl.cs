@@ -13,12 +13,12 @@ namespace Torsato.Adventure
 		private float m_fCurEndPosY;
 		private Vector2 m_vOffset;
 		private bool m_bShow;
-		private int m_bLogCnt;
+		private int m_sLogCnt;
 
 		void Awake()
 		{
 			m_vOffset = transform.localPosition;
-			m_bLogCnt = 0;
+			m_sLogCnt = 0;
 		}
 
 		public void AddLog(string name, string text, int unitId)
@@ -35,7 +35,7 @@ namespace Torsato.Adventure
 			logCtrl.SetLog(name,text,unitId);
 
 			m_fCurEndPosY -= LogFieldHeight;
-			m_bLogCnt++;
+			m_sLogCnt++;
 		}
 
 		public void ShowChange()
@@ -47,7 +47,7 @@ namespace Torsato.Adventure
 		{
 			if(visible)
 			{
-				if(m_bLogCnt > 2) UIScrollBarCom.value = 1.0f;
+				if(m_sLogCnt > 2) UIScrollBarCom.value = 1.0f;
 				transform.localPosition = Vector2.zero;
 			}
 			else

@@ -12,7 +12,7 @@ public class BgAccMvCtrl : MonoBehaviour
 	private Vector2 m_vPortraitDefPos;
 	private Vector2 m_vLandscapeDefPos;
 
-	private Vector2 m_fCurPos;
+	private Vector2 m_vCurPos;
 
 	private bool m_bIsDebug = false;
 
@@ -29,7 +29,7 @@ public class BgAccMvCtrl : MonoBehaviour
 	void Awake()
 	{
 		// 現在のPOSを記録
-		this.m_vPortraitDefPos = this.m_vLandscapeDefPos = this.m_fCurPos = (Vector2)this.transform.localPosition;
+		this.m_vPortraitDefPos = this.m_vLandscapeDefPos = this.m_vCurPos = this.transform.localPosition;
 
 		this.m_fCurMoveSpeed = this.MoveSpeed;
 #if UNITY_EDITOR
@@ -57,10 +57,10 @@ public class BgAccMvCtrl : MonoBehaviour
 	{
 		if(this.m_bPortrait != isPortrait || init)
 		{
-			this.transform.localPosition = this.m_fCurPos = isPortrait ? m_vPortraitDefPos : m_vLandscapeDefPos;
+			this.transform.localPosition = this.m_vCurPos = isPortrait ? m_vPortraitDefPos : m_vLandscapeDefPos;
 
-			this.m_fMinX = m_fCurPos.x - MoveDisLimit;
-			this.m_fMaxX = m_fCurPos.x + MoveDisLimit;
+			this.m_fMinX = m_vCurPos.x - MoveDisLimit;
+			this.m_fMaxX = m_vCurPos.x + MoveDisLimit;
 			this.m_fCurMoveSpeed = this.MoveSpeed;
 			if (!isPortrait)
 			{
@@ -88,6 +88,6 @@ public class BgAccMvCtrl : MonoBehaviour
 			return;
 		}
 
-		this.transform.localPosition = Vector2.Lerp(this.transform.localPosition, new Vector2(pVal > 0 ? this.m_fMaxX : this.m_fMinX, this.m_fCurPos.y), this.m_fCurMoveSpeed * Time.deltaTime);
+		this.transform.localPosition = Vector2.Lerp(this.transform.localPosition, new Vector2(pVal > 0 ? this.m_fMaxX : this.m_fMinX, this.m_vCurPos.y), this.m_fCurMoveSpeed * Time.deltaTime);
 	}
 }

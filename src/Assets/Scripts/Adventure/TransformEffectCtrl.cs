@@ -33,7 +33,7 @@ namespace Torsato.Adventure
 		{
 			if (this.m_bIsPlay)
 			{
-				m_pTmpPos = (Vector2)this.transform.localPosition;
+				m_pTmpPos = this.transform.localPosition;
 				m_pTmpPos.x -= this.MoveSpeed *Time.deltaTime;
 
 				if(!this.m_bIsCenter && m_pTmpPos.x <= 0f)

@@ -177,8 +177,8 @@ public class HomePage : TorsatoBasePage
 			contents.NowPlayingLbl.enabled = route_index_str == m_pGameData.route_id;
 			m_pChoseRouteList.Add( route_index_str,  contents);
 
-			GameObject porr = new GameObject( "thumb loader" );
-			ResourceLoader loader = porr.AddComponent<ResourceLoader>();
+			GameObject loaderObj = new GameObject( "thumb loader" );
+			ResourceLoader loader = loaderObj.AddComponent<ResourceLoader>();
 			loader.TextureLoadEnd += OnTextureLoadEnd;
 			url = json["thumb"].str;
 			questionMarkIndex = url.IndexOf( "?" );

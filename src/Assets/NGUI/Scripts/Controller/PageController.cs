@@ -61,11 +61,11 @@ public class PageController : MonoBehaviour
 		pageObj.transform.localPosition = pagePrefab.transform.localPosition;
 		pageObj.transform.localScale = pagePrefab.transform.localScale;
 		
-		TorsatoBasePage pageController = pageObj.GetComponent<TorsatoBasePage>();
-		if( pageController != null )
+		TorsatoBasePage page = pageObj.GetComponent<TorsatoBasePage>();
+		if( page != null )
 		{
-			pageController.SetParentScript( s_pInstance );
-			pageController.Initialize( args );
+			page.SetParentScript( s_pInstance );
+			page.Initialize( args );
 		}
 		
 		// 前のページがあれば破棄
@@ -75,8 +75,8 @@ public class PageController : MonoBehaviour
 			Destroy( s_pInstance.m_pCurPage.gameObject );
 		}
 		
-		s_pInstance.m_pCurPage = pageController;
+		s_pInstance.m_pCurPage = page;
 
-		return pageController;
+		return page;
 	}
 }

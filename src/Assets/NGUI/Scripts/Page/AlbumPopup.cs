@@ -85,7 +85,6 @@ public class AlbumPopup : TorsatoBasePopup
 		AlbumImageData albumData = null;
 
 		List<string> releaseIdList = GameDataManager.GameDatas.release_album_list;
-		string route_index_str = string.Empty;
 		int i = 0;
 		foreach( KeyValuePair<string, AlbumImageData> data in albumDataList )
 		{
@@ -171,8 +170,8 @@ public class AlbumPopup : TorsatoBasePopup
 			// =====
 			// まだ画像をロードしていなかったので画像をロードする
 			// =====
-			GameObject porr = new GameObject( "album loader" );
-			ResourceLoader loader = porr.AddComponent<ResourceLoader>();
+			GameObject loaderObj = new GameObject( "album loader" );
+			ResourceLoader loader = loaderObj.AddComponent<ResourceLoader>();
 			loader.TextureLoadEnd += OnLoadEndAlbumImage;
 			loader.DownLoad( ResourceLoader.eResourceType.texture, string.Format( "resource/texture/album/{0}.jpg", album_id ) );
 		}

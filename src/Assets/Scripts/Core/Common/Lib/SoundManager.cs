@@ -73,8 +73,8 @@ namespace Torsato.Lib
 		
 		static SoundManager s_pInstance;
 		
-		int		m_pSeIndex;
-		int		m_pVoiceIndex;
+		int		m_sSeIndex;
+		int		m_sVoiceIndex;
 		
 		float 	m_fCurBgmVolume;
 		
@@ -334,16 +334,16 @@ namespace Torsato.Lib
 				return;
 			}
 			
-			if(m_pSe[m_pSeIndex] != null)
+			if(m_pSe[m_sSeIndex] != null)
 			{
-				m_pSe[m_pSeIndex].clip = clip;
-				m_pSe[m_pSeIndex].loop = false;
-				m_pSe[m_pSeIndex].Play();
-				m_pSeIndex++;
+				m_pSe[m_sSeIndex].clip = clip;
+				m_pSe[m_sSeIndex].loop = false;
+				m_pSe[m_sSeIndex].Play();
+				m_sSeIndex++;
 				
-				if(m_pSeIndex > SE_MAX_CNT -1)
+				if(m_sSeIndex > SE_MAX_CNT -1)
 				{
-					m_pSeIndex = 0;
+					m_sSeIndex = 0;
 				}
 			}
 		}
@@ -371,16 +371,16 @@ namespace Torsato.Lib
 				return;
 			}
 			
-			if(m_pSe[m_pSeIndex] != null)
+			if(m_pSe[m_sSeIndex] != null)
 			{
-				m_pSe[m_pSeIndex].clip = clip;
-				m_pSe[m_pSeIndex].loop = false;
-				m_pSe[m_pSeIndex].Play();
-				m_pSeIndex++;
+				m_pSe[m_sSeIndex].clip = clip;
+				m_pSe[m_sSeIndex].loop = false;
+				m_pSe[m_sSeIndex].Play();
+				m_sSeIndex++;
 				
-				if(m_pSeIndex > SE_MAX_CNT -1)
+				if(m_sSeIndex > SE_MAX_CNT -1)
 				{
-					m_pSeIndex = 0;
+					m_sSeIndex = 0;
 				}
 			}
 		}
@@ -406,9 +406,9 @@ namespace Torsato.Lib
 		
 		void OnSeLoadEnd(int seqIndex, AudioClip clip)
 		{
-			if(m_pSe[m_pSeIndex] != null)
+			if(m_pSe[m_sSeIndex] != null)
 			{
-				m_pSe[m_pSeIndex].clip = clip;
+				m_pSe[m_sSeIndex].clip = clip;
 
 				bool loop = false;
 				
@@ -423,7 +423,7 @@ namespace Torsato.Lib
 
 					if(loop || m_pSeDataDic[seqIndex].life_time > -1f)
 					{
-						m_pSeDataDic[seqIndex].SetAudio(m_pSe[m_pSeIndex], clip);
+						m_pSeDataDic[seqIndex].SetAudio(m_pSe[m_sSeIndex], clip);
 					}
 					else
 					{
@@ -431,13 +431,13 @@ namespace Torsato.Lib
 					}
 				}
 				
-				m_pSe[m_pSeIndex].loop = loop;
-				m_pSe[m_pSeIndex].Play();
-				m_pSeIndex++;
+				m_pSe[m_sSeIndex].loop = loop;
+				m_pSe[m_sSeIndex].Play();
+				m_sSeIndex++;
 
-				if(m_pSeIndex > SE_MAX_CNT -1)
+				if(m_sSeIndex > SE_MAX_CNT -1)
 				{
-					m_pSeIndex = 0;
+					m_sSeIndex = 0;
 				}
 			}
 		}
@@ -544,16 +544,16 @@ namespace Torsato.Lib
 			}
 				
 			
-			if(m_pVoice[m_pVoiceIndex] != null)
+			if(m_pVoice[m_sVoiceIndex] != null)
 			{
-				m_pVoice[m_pVoiceIndex].clip = clip;
-				m_pVoice[m_pVoiceIndex].loop = false;
-				m_pVoice[m_pVoiceIndex].Play();
-				m_pVoiceIndex++;
+				m_pVoice[m_sVoiceIndex].clip = clip;
+				m_pVoice[m_sVoiceIndex].loop = false;
+				m_pVoice[m_sVoiceIndex].Play();
+				m_sVoiceIndex++;
 				
-				if(m_pVoiceIndex > VOICE_MAX_CNT -1)
+				if(m_sVoiceIndex > VOICE_MAX_CNT -1)
 				{
-					m_pVoiceIndex = 0;
+					m_sVoiceIndex = 0;
 				}
 			}
 		}
@@ -571,16 +571,16 @@ namespace Torsato.Lib
 				return;
 			}
 			
-			if(m_pVoice[m_pVoiceIndex] != null)
+			if(m_pVoice[m_sVoiceIndex] != null)
 			{
-				m_pVoice[m_pVoiceIndex].clip = clip;
-				m_pVoice[m_pVoiceIndex].loop = false;
-				m_pVoice[m_pVoiceIndex].Play();
-				m_pVoiceIndex++;
+				m_pVoice[m_sVoiceIndex].clip = clip;
+				m_pVoice[m_sVoiceIndex].loop = false;
+				m_pVoice[m_sVoiceIndex].Play();
+				m_sVoiceIndex++;
 				
-				if(m_pVoiceIndex > VOICE_MAX_CNT -1)
+				if(m_sVoiceIndex > VOICE_MAX_CNT -1)
 				{
-					m_pVoiceIndex = 0;
+					m_sVoiceIndex = 0;
 				}
 			}
 		}
@@ -610,16 +610,16 @@ namespace Torsato.Lib
 
 		void OnVoiceLoadEnd(int seqIndex, AudioClip clip)
 		{
-			if(m_pVoice[m_pVoiceIndex] != null)
+			if(m_pVoice[m_sVoiceIndex] != null)
 			{
-				m_pVoice[m_pVoiceIndex].clip = clip;
-				m_pVoice[m_pVoiceIndex].loop = false;
-				m_pVoice[m_pVoiceIndex].Play();
-				m_pVoiceIndex++;
+				m_pVoice[m_sVoiceIndex].clip = clip;
+				m_pVoice[m_sVoiceIndex].loop = false;
+				m_pVoice[m_sVoiceIndex].Play();
+				m_sVoiceIndex++;
 				
-				if(m_pVoiceIndex > VOICE_MAX_CNT -1)
+				if(m_sVoiceIndex > VOICE_MAX_CNT -1)
 				{
-					m_pVoiceIndex = 0;
+					m_sVoiceIndex = 0;
 				}
 			}
 		}
