@@ -163,6 +163,7 @@ namespace Torsato.Adventure
 			m_pCurAdventureData = tmpAdventureData;
 			m_pCurAdventureData.ScriptConvert_NewFormat();
 			
+			m_sTalkNum = m_pCurAdventureData.ScriptDatas.Count;
 			m_sCurAction = m_pGameData.action_index;
 			if (m_sCurAction > m_pCurAdventureData.ScriptDatas.Count)
 			{

@@ -22,7 +22,7 @@ public class AdventureMenuTests
 			game.Send( "click MenuBtn" );
 			game.Wait( 0.5 );
 			game.Send( "click InviteBtn" );
-			game.WaitFor( "WebView: http" );
+			Assert.Contains( "&os=Android%20OS%204.4.2%20%2F%20API-19&model=Console%20Player", game.WaitFor( "WebView: http" ) );
 			game.Send( "click CloseBtn" );
 			game.Wait( 0.5 );
 			game.Send( "click HomeMenuBtn" );

@@ -8,6 +8,9 @@ public class StoryTests
 	{
 		using( GameRun game = Story.Route2() )
 		{
+			// a looping sound stopped before it has loaded
+			string scenario = System.IO.Path.Combine( game.DataPath, "route/2/scenario/ja/2" );
+			System.IO.File.WriteAllText( scenario, System.IO.File.ReadAllText( scenario ).Replace( "来てくれたんだ。\n", "来てくれたんだ。\n@se play se/gaya.mp3 loop\n@se stop se/gaya.mp3\n" ) );
 			string screen = game.ScreenUntil( "TextLbl \"くん、おはよう！" );
 			Assert.Contains( "Bg [tex school.png]", screen );
 			Assert.Contains( "[tex ai_normal.png]", screen );
@@ -29,6 +32,8 @@ public class StoryTests
 			Assert.Equal( bgmPlays[0], bgmPlays[1] );
 			Assert.Equal( 2, (int)game.SavedGame["scenario_index"] );
 			Story.TapUntil( game, "SelectBtn3" );
+			game.Printed( "AudioSource.Play gaya" );
+			Assert.DoesNotContain( "NullReferenceException", game.Log );
 			game.Send( "click SelectBtn3" );
 			Story.TapUntil( game, "TurningPointPopup" );
 			game.Send( "click ToAdvanceBtn" );
@@ -110,12 +115,13 @@ public class StoryTests
 			game.Send( "click StartBtn" );
 			game.ScreenUntil( "TalkSystem" );
 			Story.TapUntil( game, "top: NameInputPopup" );
-			game.Send( "type LastNameInput 佐藤" );
+			game.Send( "type LastNameInput \"佐藤\"" );
 			game.Send( "type FirstNameInput 太郎" );
 			game.Send( "click DecideBtn" );
 			Story.TapUntil( game, "太郎っていうんだ" );
 			Assert.Equal( "太郎", (string)game.SavedGame["user_first_name"] );
-			Assert.Equal( "佐藤", (string)game.Api( "api/user/show" )["user"]["last_name"] );
+			Assert.Equal( "\"佐藤\"", (string)game.Api( "api/user/show" )["user"]["last_name"] );
+			Assert.DoesNotContain( "JSONObject:", game.Log );
 		}
 	}
 }

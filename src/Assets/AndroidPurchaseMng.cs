@@ -185,7 +185,7 @@ public class AndroidPurchaseMng : MonoBehaviour {
 		ProductData tmpData = s_pProductList[purchase.productId];
 		int recoveryVal = int.Parse(tmpData.recovery_value);
 		if(purchase.purchaseState == GooglePurchase.GooglePurchaseState.Purchased && GameDataManager.CurrentServer == GameDataManager.eServer.RELEASE_SERVER){
-			double price = tmpData.sku.priceAmountMicros / 1000000;
+			double price = tmpData.sku.priceAmountMicros / 1000000.0;
 			TapjoyUnity.Tapjoy.TrackPurchase(tmpData.product_id, tmpData.sku.priceCurrencyCode, price, null);
 			if(GameConfig.fox_ltv_purchase != -1){
 				FoxPlugin.addParameter("_currency", tmpData.sku.priceCurrencyCode);

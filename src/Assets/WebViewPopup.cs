@@ -15,8 +15,8 @@ public class WebViewPopup : TorsatoBasePopup {
 		             SystemInfo.deviceUniqueIdentifier, 
 		             GameConfig.application_id,
 		             GameDataManager.GameDatas == null ? "ja" : GameDataManager.GameDatas.select_lang,
-		             SystemInfo.operatingSystem, 
-		             SystemInfo.deviceModel);
+		             System.Uri.EscapeDataString(SystemInfo.operatingSystem), 
+		             System.Uri.EscapeDataString(SystemInfo.deviceModel));
 	}
 
 	protected override void  Start () {

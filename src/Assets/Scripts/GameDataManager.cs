@@ -110,6 +110,7 @@ public class GameDataManager
         {
             s_bCheckVersion = true;
             s_sVersionCheckNum = 0;
+            s_fVerCheckNum = 0;
             int pVersion = (int)pAppJson["build_version"].n;
             bool bVesionUpdate = false; // saveのタイミングを遅延させるためのフラグ
             if (pVersion > pGameData.app_build_version)

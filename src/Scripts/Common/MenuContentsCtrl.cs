@@ -45,6 +45,7 @@ public class MenuContentsCtrl : MonoBehaviour
 	private void OnChangeLanguage()
 	{
 		this.m_pShopBtnText			= CommonResourceManager.GetLabelText("label_shop_btn");
+		StaminaLbl.text = string.Format("{0}\n{1}", m_pShopBtnText, m_sPrevStamina);
 	}
 
 	// Use this for initialization

@@ -64,8 +64,8 @@ public class BgAccMvCtrl : MonoBehaviour
 			this.m_fCurMoveSpeed = this.MoveSpeed;
 			if (!isPortrait)
 			{
-				this.m_fMinX *= LandscapeMvRate;
-				this.m_fMaxX *= LandscapeMvRate;
+				this.m_fMinX = m_vCurPos.x - MoveDisLimit * LandscapeMvRate;
+				this.m_fMaxX = m_vCurPos.x + MoveDisLimit * LandscapeMvRate;
 				this.m_fCurMoveSpeed *= 0.5f;
 			}
 			this.m_bPortrait = isPortrait;

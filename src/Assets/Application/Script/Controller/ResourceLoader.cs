@@ -100,7 +100,7 @@ public class ResourceLoader : MonoBehaviour
                         Debug.Log( "process = " + sSeqIndex + " path = " + filePathList[ sIndex ] );
                     }
 
-                    StartCoroutine( load( filePathList[ sIndex ] , sSeqIndex , returnData , (delay * sIndex ) ) );
+                    StartCoroutine( load( filePathList[ sIndex ] , sSeqIndex , returnData , ( sIndex == 0 ? 0.0f : delay ) ) );
  
                     sSeqIndex++;
                     sIndex++;
@@ -157,9 +157,9 @@ public class ResourceLoader : MonoBehaviour
                     {
                         yield return www;
                         
-                        if (www.error == null && TextureLoadEnd != null)
+                        if (TextureLoadEnd != null)
                         {
-                            TextureLoadEnd(seqIndex, www.texture);
+                            TextureLoadEnd(seqIndex, www.error == null ? www.texture : null);
                         }
                     }
 

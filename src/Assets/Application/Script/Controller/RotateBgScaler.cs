@@ -29,6 +29,11 @@ public class RotateBgScaler : MonoBehaviour
     public void SetLandscapeScale( float scaleRate)
     {
         m_vLandscapeScale = m_vCurScale * scaleRate;
+
+        if ( transform.localScale.x != m_vCurScale.x )
+        {
+            transform.localScale = m_vLandscapeScale;
+        }
     }
 
     /// <summary>

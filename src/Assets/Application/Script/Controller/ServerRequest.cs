@@ -207,7 +207,7 @@ public class ServerRequest : MonoBehaviour
 
             if (m_bUnescape)
             {
-                pStr = Regex.Unescape(pStr);
+                pStr = Regex.Replace(pStr, @"(?<!\\)((?:\\\\)*)\\u([0-9a-fA-F]{4})", m => m.Groups[1].Value + (char)System.Convert.ToInt32(m.Groups[2].Value, 16));
             }
 
             pRet = new JSONObject(pStr);

@@ -68,6 +68,11 @@ public class AlbumPopup : TorsatoBasePopup
 		}
 	}
 
+	void OnDestroy()
+	{
+		CommonResourceManager.Instance.AlbumLoadEnd -= OnResourceLoadEnd;
+	}
+
 	private void OnResourceLoadEnd()
 	{
 		CommonResourceManager.Instance.AlbumLoadEnd -= OnResourceLoadEnd;

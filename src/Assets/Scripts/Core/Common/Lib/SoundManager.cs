@@ -219,7 +219,8 @@ namespace Torsato.Lib
 						
 						if(seMapData.Value.life_time <= 0f)
 						{
-							StopSe(seMapData.Value.audio_data);
+							seMapData.Value.Clear();
+							m_pSeDataDic.Remove(seMapData.Key);
 							m_sChkSeLifeTimeCnt--;
 							break;
 						}
@@ -467,7 +468,7 @@ namespace Torsato.Lib
 			{
 				foreach(var pair in m_pSeDataDic)
 				{
-					if(pair.Value.audio_data.file_name == audioData.file_name)
+					if(pair.Value.audio_data.file_name == audioData.file_name && pair.Value.audio_source != null)
 					{
 						pair.Value.audio_source.Pause();
 					}
@@ -490,7 +491,7 @@ namespace Torsato.Lib
 			{
 				foreach(var pair in m_pSeDataDic)
 				{
-					if(pair.Value.audio_data.file_name == audioData.file_name)
+					if(pair.Value.audio_data.file_name == audioData.file_name && pair.Value.audio_source != null)
 					{
 						pair.Value.audio_source.Play();
 					}
@@ -516,8 +517,11 @@ namespace Torsato.Lib
 				{
 					if(pair.Value.audio_data.file_name == audioData.file_name)
 					{
-						pair.Value.audio_source.Stop();
-						pair.Value.audio_source.clip = null;
+						if(pair.Value.audio_source != null)
+						{
+							pair.Value.audio_source.Stop();
+							pair.Value.audio_source.clip = null;
+						}
 						
 						pair.Value.Clear();
 						m_pSeDataDic.Remove(pair.Key);
