@@ -37,7 +37,9 @@ public class EnergyTests
 			game.Send( "click ShareBtn" );
 			game.ScreenUntil( "top: SharePopup" );
 			game.Send( "click ShareBtn" );
-			Assert.Contains( "/web/share?", game.WaitFor( "WebView: http" ) );
+			string url = game.WaitFor( "WebView: http" );
+			Assert.Contains( "/web/share?", url );
+			Assert.Equal( 2, url.Split( '?' ).Length );
 			Assert.Equal( 20, (int)game.SavedGame["tap_stamina"] );
 		}
 		try

@@ -11,12 +11,13 @@ public class WebViewPopup : TorsatoBasePopup {
 
 	public override void Initialize (Hashtable args) {
 		m_pUrl = args["url"] as string;
-		m_pUrl = string.Format("{0}?uid={1}&application_id={2}&language={3}&os={4}&model={5}", m_pUrl, 
+		m_pUrl = string.Format("{0}{6}uid={1}&application_id={2}&language={3}&os={4}&model={5}", m_pUrl, 
 		             SystemInfo.deviceUniqueIdentifier, 
 		             GameConfig.application_id,
 		             GameDataManager.GameDatas == null ? "ja" : GameDataManager.GameDatas.select_lang,
 		             System.Uri.EscapeDataString(SystemInfo.operatingSystem), 
-		             System.Uri.EscapeDataString(SystemInfo.deviceModel));
+		             System.Uri.EscapeDataString(SystemInfo.deviceModel),
+		             m_pUrl.IndexOf('?') == -1 ? "?" : "&");
 	}
 
 	protected override void  Start () {
